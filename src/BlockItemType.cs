@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum BlockItemType
+{
+    Unknown,
+    Text,
+    Select,
+    Wait
+}
