@@ -378,7 +378,7 @@ public class Game : MonoBehaviour
 		try
 		{
 			BinaryFormatter bf = new BinaryFormatter();
-			FileStream fileStream = File.Open(Application.persistentDataPath + "/save.dat", FileMode.Open);
+			using FileStream fileStream = File.Open(Application.persistentDataPath + "/save.dat", FileMode.Open);
 			player = (PlayerData)bf.Deserialize(fileStream);
 			fileStream.Close();
 		}
@@ -750,7 +750,7 @@ public class Game : MonoBehaviour
 					{
 						timeOffset += TimeSpan.FromSeconds(1);
 					}
-					if (nextBlock.Type == BlockItemType.Text || nextBlock.Type == BlockItemType.None)
+					if (nextBlock.Type == BlockItemType.Text || nextBlock.Type == BlockItemType.Unknown)
 					{
 						AddNotification(timeOffset);
 						break;

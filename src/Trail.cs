@@ -16,7 +16,7 @@ public class Trail : MonoBehaviour
     [HideInInspector]
     public bool IsActive = true;
 
-    public Gradient gradient1, gradient2, gradient3, gradient4, gradient5, gradient6;
+    public UnityEngine.Gradient gradient1, gradient2, gradient3, gradient4, gradient5, gradient6;
 
     void Awake()
     {
@@ -55,8 +55,8 @@ public class Trail : MonoBehaviour
         trail2.color = gradient2.Evaluate(f) * c;
         trail3.color = gradient3.Evaluate(f) * c;
         trail4.color = gradient4.Evaluate(f) * c;
-        trail5.color = gradient6.Evaluate(f) * c;
-        trail6.color = gradient5.Evaluate(f) * c;
+        trail5.color = gradient5.Evaluate(f) * c;
+        trail6.color = gradient6.Evaluate(f) * c;
     }
 
 
