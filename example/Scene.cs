@@ -78,7 +78,7 @@ public class Scene
 		Game.TrailItem.gradient6 = Pulse(6);
 
 		Comics comics = Child<Comics>("ComicsItem", prefabs);
-		comics.gameObject.AddComponent<CanvasGroup>();
+		comics.gameObject.AddComponent<CanvasGroup>().alpha = 0;
 		Game.ComicsItem = comics.gameObject;
 		comics.ContentTransform = Child("Content", Game.ComicsItem).GetComponent<RectTransform>();
 		comics.ContentItem = Child("Page", comics.ContentTransform.gameObject).GetComponent<RectTransform>();
@@ -148,7 +148,7 @@ public class Scene
 		return new[] { transform }.Concat(Children(transform).SelectMany(Descendants));
 	}
 
-	public void Resize(float width, float height)
+	void Resize(float width, float height)
 	{
 		RectTransform screen = canvas.GetComponent<RectTransform>();
 		screen.sizeDelta = new Vector2(width, height);

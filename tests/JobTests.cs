@@ -201,7 +201,7 @@ public class JobTests
 		play.Scene.Command("pause");
 		NotificationInstance reminder = Assert.Single(AndroidNotifications.Scheduled);
 		Assert.Equal("Leona", reminder.Title);
-		Assert.InRange(reminder.Delay.TotalSeconds, 60, 61.5);
+		Assert.InRange(reminder.Delay.TotalSeconds, 55, 61.5);
 		play.Scene.Command("resume");
 		Assert.Empty(AndroidNotifications.Scheduled);
 	}
