@@ -22,6 +22,7 @@ public class Block : IEnumerable<BlockItem>
 			if (xml.Name == "GUID")
 			{
 				Guid guid = new Guid(xml.Value);
+				xml.MoveToElement();
 
 				if (!xml.IsEmptyElement)
 				{

@@ -21,7 +21,7 @@ public class FinalItem : BaseItem
         Graphic graphic = transform.GetComponent<Graphic>();
         if (gradient != null)
         {
-            if (this.graphics != null)
+            if (graphic != null)
             {
                 this.gradients.Add(gradient);
                 this.graphics.Add(graphic);

@@ -142,7 +142,7 @@ public class Gradient : BaseMeshEffect
 					int leftIndex = 0;
 					for (int j = 0; j < 3; j++) {
 						UIVertex u = src [i + j];
-						if (u.position.x < kt) {
+						if (u.position.x <= kt) {
 							AddVertex (dest, src [i + j], destKeyIndices, srcKeyIndices [i + j], leftIndex);
 							leftIndex++;
 						}
@@ -159,7 +159,7 @@ public class Gradient : BaseMeshEffect
 					leftIndex = 0;
 					for (int j = 0; j < 3; j++) {
 						UIVertex u = src [i + j];
-						if (u.position.x > kt) {
+						if (u.position.x >= kt) {
 							AddVertex (dest, src [i + j], destKeyIndices, srcKeyIndices [i + j], leftIndex);
 							leftIndex++;
 						}

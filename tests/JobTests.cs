@@ -235,20 +235,23 @@ public class JobTests
 		effect.isEnabled = true;
 		effect.left = 0;
 		effect.right = 100;
-		VertexHelper helper = new VertexHelper();
-		helper.AddUIVertexTriangleStream(new[] { (0, 0), (0, 10), (100, 10), (100, 10), (100, 0), (0, 0) }
-			.Select(point => new UIVertex { position = new Vector3(point.Item1, point.Item2, 0), color = new Color32(255, 255, 255, 255) }).ToList());
-		effect.ModifyMesh(helper);
-		UnityEngine.Object.Destroy(effect.gameObject);
-		List<UIVertex> mesh = new List<UIVertex>();
-		helper.GetUIVertexStream(mesh);
-		Assert.Equal(new float[] { 0, 25, 75, 100 }, mesh.Select(vertex => vertex.position.x).Distinct().OrderBy(x => x));
-		for (int i = 0; i < mesh.Count; i += 3)
+		foreach ((int, int)[] points in new[] { new[] { (0, 0), (0, 10), (100, 10), (100, 10), (100, 0), (0, 0) }, new[] { (0, 0), (25, 10), (100, 0) } })
 		{
-			float[] xs = mesh.GetRange(i, 3).Select(vertex => vertex.position.x).ToArray();
-			Assert.DoesNotContain(new float[] { 25, 75 }, cut => xs.Min() < cut && cut < xs.Max());
+			VertexHelper helper = new VertexHelper();
+			helper.AddUIVertexTriangleStream(points
+				.Select(point => new UIVertex { position = new Vector3(point.Item1, point.Item2, 0), color = new Color32(255, 255, 255, 255) }).ToList());
+			effect.ModifyMesh(helper);
+			List<UIVertex> mesh = new List<UIVertex>();
+			helper.GetUIVertexStream(mesh);
+			Assert.Equal(new float[] { 0, 25, 75, 100 }, mesh.Select(vertex => vertex.position.x).Distinct().OrderBy(x => x));
+			for (int i = 0; i < mesh.Count; i += 3)
+			{
+				float[] xs = mesh.GetRange(i, 3).Select(vertex => vertex.position.x).ToArray();
+				Assert.DoesNotContain(new float[] { 25, 75 }, cut => xs.Min() < cut && cut < xs.Max());
+			}
+			Assert.All(mesh, vertex => Assert.Equal(vertex.position.x < 50 ? 255 : 0, vertex.color.a));
 		}
-		Assert.All(mesh, vertex => Assert.Equal(vertex.position.x < 50 ? 255 : 0, vertex.color.a));
+		UnityEngine.Object.Destroy(effect.gameObject);
 	}
 
 	[Fact]

@@ -24,6 +24,11 @@ public class RuleTests
 		Assert.Equal(new[] { BlockItemType.Text, BlockItemType.Unknown }, Load("<Item Type=\"Text\" Text=\"hello\" />").Select(item => item.Type));
 		Assert.Equal(BlockItemType.Unknown, Assert.Single(Load("")).Type);
 		Assert.Equal(BlockItemType.Select, Assert.Single(Load("<Item Type=\"Select\" Select1=\"pump\" Select2=\"boats\" />")).Type);
+		XmlReader xml = XmlReader.Create(new StringReader("<Story><Block GUID=\"" + Guid.NewGuid() + "\" /><Block GUID=\"" + Guid.NewGuid() + "\"><Item Type=\"Text\" Text=\"hello\" /></Block></Story>"));
+		xml.ReadToFollowing("Block");
+		Block empty = new Block();
+		empty.Load(xml);
+		Assert.Equal(BlockItemType.Unknown, Assert.Single(empty).Type);
 	}
 
 	[Fact]
