@@ -44,7 +44,7 @@ public class Game : MonoBehaviour
 	Image soundOnImage;
 	Image soundOffImage;
 
-	RectTransform splashTransfrom;
+	RectTransform splashTransform;
 	internal RectTransform tittleTransform1;
 	internal RectTransform tittleTransform2;
 	RectTransform canvasTransform;
@@ -93,30 +93,30 @@ public class Game : MonoBehaviour
 		width = canvasTransform.rect.width;
 		height = canvasTransform.rect.height;
 
-		splashTransfrom.sizeDelta = new Vector2(width, width * 1151 / 2048);
-		if (splashTransfrom.sizeDelta.y < height)
+		splashTransform.sizeDelta = new Vector2(width, width * 1151 / 2048);
+		if (splashTransform.sizeDelta.y < height)
 		{
-			splashTransfrom.sizeDelta = new Vector2(height * 2048 / 1151, height);
+			splashTransform.sizeDelta = new Vector2(height * 2048 / 1151, height);
 		}
 
-		float totalHegith = 400;
+		float totalHeight = 400;
 		foreach (GameItem item in items)
 		{
 			item.GuiItem.UpdateGui();
-			item.GuiItem.Y = -totalHegith + topIndent;
-			totalHegith = totalHegith + item.GuiItem.Height;
+			item.GuiItem.Y = -totalHeight + topIndent;
+			totalHeight = totalHeight + item.GuiItem.Height;
 		}
 
 		if (soft == false)
 		{
-			Content.sizeDelta = new Vector2(Content.sizeDelta.x, totalHegith);
+			Content.sizeDelta = new Vector2(Content.sizeDelta.x, totalHeight);
 			float check2 = Content.sizeDelta.y - height;
 			Content.anchoredPosition3D = new Vector3(Content.anchoredPosition3D.x, Mathf.Max(Content.anchoredPosition3D.y + (check2 - check), 0), Content.anchoredPosition3D.z);
 		}
 		else
 		{
-			contentSizeFrom = totalHegith + 2048;
-			contentSizeTo = totalHegith;
+			contentSizeFrom = totalHeight + 2048;
+			contentSizeTo = totalHeight;
 			contentSizeTicks = 0;
 		}
 
@@ -176,7 +176,7 @@ public class Game : MonoBehaviour
 	void Start()
 	{
 		canvasTransform = GetComponent<RectTransform>();
-		splashTransfrom = Splash.GetComponent<RectTransform>();
+		splashTransform = Splash.GetComponent<RectTransform>();
 		tittleTransform1 = Tittle1.GetComponent<RectTransform>();
 		tittleTransform2 = Tittle2.GetComponent<RectTransform>();
 
@@ -400,16 +400,16 @@ public class Game : MonoBehaviour
 				GameItem item = AddBlock(block[j], DateTime.MinValue);
 				if (j == block.Count - 1 && item != null)
 				{
-					SelectItem selecItem = item.GuiItem as SelectItem;
-					if (selecItem != null)
+					SelectItem selectItem = item.GuiItem as SelectItem;
+					if (selectItem != null)
 					{
 						if (block[j].Block1 == player.History[i + 1])
 						{
-							selecItem.Select1();
+							selectItem.Select1();
 						}
 						else
 						{
-							selecItem.Select2();
+							selectItem.Select2();
 						}
 					}
 				}
