@@ -88,7 +88,7 @@ public class Game : MonoBehaviour
 
 	void UpdateGui(bool soft)
 	{
-		float check = Content.sizeDelta.y - height;
+		float oldOverflow = Content.sizeDelta.y - height;
 
 		width = canvasTransform.rect.width;
 		height = canvasTransform.rect.height;
@@ -110,8 +110,8 @@ public class Game : MonoBehaviour
 		if (soft == false)
 		{
 			Content.sizeDelta = new Vector2(Content.sizeDelta.x, totalHeight);
-			float check2 = Content.sizeDelta.y - height;
-			Content.anchoredPosition3D = new Vector3(Content.anchoredPosition3D.x, Mathf.Max(Content.anchoredPosition3D.y + (check2 - check), 0), Content.anchoredPosition3D.z);
+			float overflow = Content.sizeDelta.y - height;
+			Content.anchoredPosition3D = new Vector3(Content.anchoredPosition3D.x, Mathf.Max(Content.anchoredPosition3D.y + (overflow - oldOverflow), 0), Content.anchoredPosition3D.z);
 		}
 		else
 		{
@@ -451,10 +451,10 @@ public class Game : MonoBehaviour
 
 	public string GetLocalizationString(string id)
 	{
-		string name;
-		if (localization.TryGetValue(id, out name))
+		string text;
+		if (localization.TryGetValue(id, out text))
 		{
-			return name;
+			return text;
 		}
 		return string.Empty;
 	}
