@@ -44,7 +44,7 @@ public class FinalItem : BaseItem
     {
         if (this.isGradient)
         {
-            float max = 0.1953125f;
+            float gradientW = 0.1953125f;
             // Alpha reaches 1 half a second after the start time.
             float alpha = Convert.ToSingle(this.Span.TotalSeconds / 0.5f);
             if (alpha > 1)
@@ -58,14 +58,14 @@ public class FinalItem : BaseItem
 
             float serp = Utils.Serp2(alpha) * 0.5f;
 
-            // The keys form an opaque band from 0.5 - serp to 0.5 + serp with a fade of width max
-            // on each side; serp 0.25 gives times 0.0546875, 0.25, 0.75 and 0.9453125.
+            // The keys form an opaque band from 0.5 - serp to 0.5 + serp with a fade of width
+            // gradientW on each side; serp 0.25 gives times 0.0546875, 0.25, 0.75 and 0.9453125.
             GradientAlphaKey[] alphaKeys = new GradientAlphaKey[4] {
-                new GradientAlphaKey(0, 0.5f - serp - max),
+                new GradientAlphaKey(0, 0.5f - serp - gradientW),
                 new GradientAlphaKey(1, 0.5f - serp),
 
                 new GradientAlphaKey(1, 0.5f + serp),
-                new GradientAlphaKey(0, 0.5f + serp + max)
+                new GradientAlphaKey(0, 0.5f + serp + gradientW)
             };
             
             // Once serp reaches 0.5, the band's left edge hits 0, so the gradients are switched

@@ -173,7 +173,7 @@ public class SelectItem : BaseItem
 	protected override void OnUpdate ()
 	{
 		if (isGradient) {
-			const float n = 0.1953125f;
+			const float gradientW = 0.1953125f;
 
 			// TextItem と同じ算出計算
 			float ticks = (float)(Span.TotalSeconds / BlockItem.ShowTime.TotalSeconds);
@@ -189,10 +189,10 @@ public class SelectItem : BaseItem
 			// アルファ値の変動の算出
 			float value = Utils.Serp2 (ticks) * 0.5f;
 			var list = new GradientAlphaKey[] {
-				new GradientAlphaKey (0.0f, 0.5f - value - n),
+				new GradientAlphaKey (0.0f, 0.5f - value - gradientW),
 				new GradientAlphaKey (1.0f, 0.5f - value),
 				new GradientAlphaKey (1.0f, 0.5f + value),
-				new GradientAlphaKey (0.0f, 0.5f + value + n)
+				new GradientAlphaKey (0.0f, 0.5f + value + gradientW)
 			};
 			if (list [1].time <= 0) {
 				foreach (var g in gradients) {

@@ -10,12 +10,12 @@ public class WaitItem : BaseItem
 
     private void FindComponents(Transform transform)
     {
-        var g = transform.GetComponent<Gradient>();
-        var f = transform.GetComponent<Graphic>();
-        if  (g != null && graphics != null)
+        var gradient = transform.GetComponent<Gradient>();
+        var graphic = transform.GetComponent<Graphic>();
+        if  (gradient != null && graphics != null)
         {
-            gradients.Add(g);
-            graphics.Add(f);
+            gradients.Add(gradient);
+            graphics.Add(graphic);
         }
         for (int i = 0; i < transform.childCount; i++ )
         {
@@ -41,21 +41,21 @@ public class WaitItem : BaseItem
         {
             var gradientW = 0.1953125f;
 
-            float s = (float)(Span.TotalSeconds / 0.5);
-            if (s > 1) s = 1;
+            float alpha = (float)(Span.TotalSeconds / 0.5);
+            if (alpha > 1) alpha = 1;
             foreach (var g in graphics)
             {
-                g.color = new Color(g.color.r, g.color.g, g.color.b, s);
+                g.color = new Color(g.color.r, g.color.g, g.color.b, alpha);
             }
 
-            var f2 = Utils.Serp2(s) * 0.5f;
-            var ks = new GradientAlphaKey[4] {
-                new GradientAlphaKey(0, 0.5f - f2 - gradientW), 
-                new GradientAlphaKey(1, 0.5f - f2), 
-                new GradientAlphaKey(1, 0.5f + f2), 
-                new GradientAlphaKey(0, 0.5f + f2 + gradientW)
+            var serp = Utils.Serp2(alpha) * 0.5f;
+            var alphaKeys = new GradientAlphaKey[4] {
+                new GradientAlphaKey(0, 0.5f - serp - gradientW), 
+                new GradientAlphaKey(1, 0.5f - serp), 
+                new GradientAlphaKey(1, 0.5f + serp), 
+                new GradientAlphaKey(0, 0.5f + serp + gradientW)
             };
-            if (ks[1].time <= 0)
+            if (alphaKeys[1].time <= 0)
             {
                 foreach (var g in gradients)
                 {
@@ -67,7 +67,7 @@ public class WaitItem : BaseItem
             foreach (var g in gradients)
             {
                 g.isEnabled = true;
-                g.gradient.alphaKeys = ks;
+                g.gradient.alphaKeys = alphaKeys;
             }
         }
     }
