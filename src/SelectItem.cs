@@ -147,7 +147,6 @@ public class SelectItem : BaseItem
 	protected override void OnUpdateGui ()
 	{
 		const float w = 850;
-		const float h = 369;
 		float ww = rectTransform.rect.width - w;
 
 		// ボタンの位置の調整
